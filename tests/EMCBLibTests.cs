@@ -44,10 +44,12 @@ public class EMCBLibTests : System.IDisposable
     }
 
     [Fact]
-    public void FlagsOverflowInBusStatus()
+    public void FlagsOverflowInBusStatusUntilReset()
     {
         for (int i = 0; i < 17; i++) Tx(1);
         Assert.Equal(BUS_STATUS_RX0OVR, Get(EMCB_IID_BUS_STATUS));
+        EMCBReset(1);
+        Assert.Equal(BUS_STATUS_NORMAL, Get(EMCB_IID_BUS_STATUS));
     }
 
     [Fact]
@@ -90,13 +92,12 @@ public class EMCBLibTests : System.IDisposable
     }
 
     [Fact]
-    public void ResetEmptiesQueueAndStatusAndKeepsSettings()
+    public void ResetEmptiesQueueAndKeepsSettings()
     {
         EMCBSetChannelValue(1, EMCB_IID_BUS_MODE, EMCB_MODE_LISTENONLY);
-        for (int i = 0; i < 17; i++) Tx(1);
+        Tx(1);
         EMCBReset(1);
         Assert.Equal(EMCB_STATUS_NO_DATA, Rx());
-        Assert.Equal(BUS_STATUS_NORMAL, Get(EMCB_IID_BUS_STATUS));
         Assert.Equal(EMCB_MODE_LISTENONLY, Get(EMCB_IID_BUS_MODE));
     }
 
