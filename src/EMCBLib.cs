@@ -103,13 +103,13 @@ namespace EMCB
         public static extern uint EMCBSetFilter(byte ch, byte Filter, uint ID, byte EID);
 
         [DllImport("EMCB", EntryPoint = "EMCBDeviceGetValue")]
-        public static extern uint EMCBDeviceGetValue(uint ItemID, ref uint pVer);
+        public static extern uint EMCBDeviceGetValue(uint ItemID, ref uint pValue);
 
         [DllImport("EMCB", EntryPoint = "EMCBGetChannelValue")]
-        public static extern uint EMCBGetChannelValue(byte ch, uint ItemID, out uint pVer);
+        public static extern uint EMCBGetChannelValue(byte ch, uint ItemID, out uint pValue);
 
         [DllImport("EMCB", EntryPoint = "EMCBSetChannelValue")]
-        public static extern uint EMCBSetChannelValue(byte ch, uint ItemID, uint Ver);
+        public static extern uint EMCBSetChannelValue(byte ch, uint ItemID, uint Value);
 
         [DllImport("EMCB", EntryPoint = "EMCBSPIWrite")]
         public static extern uint EMCBSPIWrite(byte ch, byte CMD, byte Reg, byte Data);

@@ -49,11 +49,11 @@ uint32_t EMCBLibUninitialize(void)
 }
 
 /* Firmware (0) and library (1) version 1.0; channel count (0x10) */
-uint32_t EMCBDeviceGetValue(uint32_t ItemID, uint32_t *pVer)
+uint32_t EMCBDeviceGetValue(uint32_t ItemID, uint32_t *pValue)
 {
 	if (!opened) return NOT_INITIALIZED;
-	if (ItemID == 0x10) *pVer = 2;
-	else if (ItemID <= 1) *pVer = 0x00010000;
+	if (ItemID == 0x10) *pValue = 2;
+	else if (ItemID <= 1) *pValue = 0x00010000;
 	else return UNSUPPORTED;
 	return SUCCESS;
 }
@@ -65,21 +65,21 @@ static uint32_t *channel_value(Channel *c, uint32_t ItemID)
 	return NULL;
 }
 
-uint32_t EMCBGetChannelValue(uint8_t ch, uint32_t ItemID, uint32_t *pVer)
+uint32_t EMCBGetChannelValue(uint8_t ch, uint32_t ItemID, uint32_t *pValue)
 {
 	OPEN_CHANNEL(ch)
 	uint32_t *value = channel_value(c, ItemID);
 	if (!value) return UNSUPPORTED;
-	*pVer = *value;
+	*pValue = *value;
 	return SUCCESS;
 }
 
-uint32_t EMCBSetChannelValue(uint8_t ch, uint32_t ItemID, uint32_t Ver)
+uint32_t EMCBSetChannelValue(uint8_t ch, uint32_t ItemID, uint32_t Value)
 {
 	OPEN_CHANNEL(ch)
 	uint32_t *value = channel_value(c, ItemID);
 	if (!value || value == &c->value[BUS_STATUS]) return UNSUPPORTED;
-	*value = Ver;
+	*value = Value;
 	return SUCCESS;
 }
 
