@@ -14,7 +14,7 @@ public class EMCBLibTests : System.IDisposable
 
     uint Rx() => EMCBMsgRx(1, out id, out eid, out rtr, data, ref len);
 
-    uint Tx(uint frame, byte Len = 0) => EMCBMsgTx(0, frame, EMCB_SID, 0, data, Len);
+    uint Tx(uint ID, byte Len = 0) => EMCBMsgTx(0, ID, EMCB_SID, 0, data, Len);
 
     uint Get(uint item) { EMCBGetChannelValue(1, item, out value); return value; }
 
